@@ -93,6 +93,8 @@ namespace OutilsConcat
 					// decompression zip principal
 					zip = new AtihZipNetLib();
 					zip.OutputFolder = CheminTravail + fi.Name.Replace(@".zip", @"_zip");
+					// A folder left by an earlier merge or by an archive of the same name is removed first.
+					if (Directory.Exists(zip.OutputFolder)) { Directory.Delete(zip.OutputFolder, true); }
 					zip.ZipFileName = fi.FullName;
 					zip.Unzip();
 					DirectoryInfo di = new DirectoryInfo(zip.OutputFolder);
