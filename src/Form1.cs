@@ -176,11 +176,11 @@ namespace OutilsConcat
 								if (j >= 5 && j <= 8)
 								{
 									// Columns 5 to 8 of every archive after the first get its
-									// position in the checked list as a prefix, so identifiers
-									// stay distinct across archives. With the third archive,
-									// "1234" becomes "31234"; empty fields stay empty. The first
-									// archive is copied unchanged.
-									tm_array[j] = tm_array[j] != "" ? i.ToString() + tm_array[j] : "";
+									// position in the checked list and "_" as a prefix, so
+									// identifiers stay distinct across archives. With the third
+									// archive, "1234" becomes "3_1234"; empty fields stay empty.
+									// The first archive is copied unchanged.
+									tm_array[j] = tm_array[j] != "" ? i.ToString() + "_" + tm_array[j] : "";
 								}
 								temp = temp + tm_array[j] + ";";
 							}
@@ -191,9 +191,14 @@ namespace OutilsConcat
 						if (FilePMSI != null) //concatener fichier pmsi
 						{
 							sr_rdth = new StreamReader(FilePMSI.FullName, Encoding.Default);
+							// Without one in the first archive, the first correspondence file
+							// found starts the output, with its header.
+							bool entete = NewPMSI == null;
+							if (entete) { NewPMSI = CheminNewExport + FilePMSI.Name; }
 							sw_rdth = new StreamWriter(NewPMSI, true, Encoding.Default);
 
 							s1 = sr_rdth.ReadLine();
+							if (entete) { sw_rdth.WriteLine(s1); }
 							while ((s1 = sr_rdth.ReadLine()) != null)
 							{
 								string temp = "";
@@ -204,7 +209,7 @@ namespace OutilsConcat
 									{
 										// The correspondence file gets the same archive prefix, on
 										// column 0 only.
-										tm_array[j] = tm_array[j] != "" ? i.ToString() + tm_array[j] : "";
+										tm_array[j] = tm_array[j] != "" ? i.ToString() + "_" + tm_array[j] : "";
 									}
 									temp = temp + tm_array[j] + ";";
 								}

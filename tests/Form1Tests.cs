@@ -17,7 +17,7 @@ namespace OutilsConcat.Tests
 {
 	public class Form1Tests : IDisposable
 	{
-		private const string Csv = "c0;c1;c2;c3;c4;c5;c6;c7;c8;c9\nA;1;2;3;4;50;60;70;80;9\nB;1;2;3;4;51;;71;81;9\n";
+		private const string Csv = "c0;c1;c2;c3;c4;c5;c6;c7;c8;c9\nA;1;2;3;4;50;60;70;80;9\nB;1;2;3;4;250;;71;81;9\n";
 		private const string Pmsi = "num;rss\n10;R1\n;R2\n";
 		private string Racine = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
 		private Form1 Fenetre;
@@ -66,10 +66,13 @@ namespace OutilsConcat.Tests
 			Assert.Equal(new[] { Path.Combine(Racine, "b.zip") }, liste.Items.Cast<ListViewItem>().Select(i => i.Name));
 		}
 
-		[Fact]
-		public void RegroupementDeDeuxArchives()
+		// A first archive without a correspondence file takes the second one's, header included.
+		[Theory]
+		[InlineData(true, "750000001", Pmsi + "2_10;R1\n;R2\n")]
+		[InlineData(false, "750000002", "num;rss\n2_10;R1\n;R2\n")]
+		public void RegroupementDeDeuxArchives(bool correspondance, string prefixePmsi, string pmsiAttendu)
 		{
-			Cliquer("btnAjouter", DialogResult.OK, Fichiers(Export("750000001", "premiere"), Export("750000002", "seconde")));
+			Cliquer("btnAjouter", DialogResult.OK, Fichiers(Export("750000001", "premiere", correspondance), Export("750000002", "seconde")));
 			// A second merge on the same window unpacks the same archives again.
 			foreach (string nom in new[] { "sortie1", "sortie2" })
 			{
@@ -81,12 +84,13 @@ namespace OutilsConcat.Tests
 				Assert.EndsWith(sortie + @"\" + Path.GetFileName(archive), messages[0]);
 
 				Dictionary<string, byte[]> externe = Entrees(File.ReadAllBytes(archive));
-				Assert.Equal(new[] { "750000001.2018.rdth.corresp_pmsi.csv", "750000001.2018.rdth.zip" }, externe.Keys.OrderBy(k => k));
-				Assert.Equal(Pmsi + "210;R1\n;R2\n", Encoding.UTF8.GetString(externe["750000001.2018.rdth.corresp_pmsi.csv"]));
+				Assert.Equal(new[] { prefixePmsi + ".2018.rdth.corresp_pmsi.csv", "750000001.2018.rdth.zip" }.OrderBy(k => k), externe.Keys.OrderBy(k => k));
+				Assert.Equal(pmsiAttendu, new StreamReader(new MemoryStream(externe[prefixePmsi + ".2018.rdth.corresp_pmsi.csv"])).ReadToEnd());
 				Dictionary<string, byte[]> interne = Entrees(externe["750000001.2018.rdth.zip"]);
 				Assert.Equal(new[] { "750000001.2018.rdth.csv", "manifeste.mnf" }, interne.Keys.OrderBy(k => k));
 				string csv = Encoding.UTF8.GetString(interne["750000001.2018.rdth.csv"]);
-				Assert.Equal(Csv + "A;1;2;3;4;250;260;270;280;9\nB;1;2;3;4;251;;271;281;9\n", csv);
+				// The second archive's "50" must not become the first one's "250".
+				Assert.Equal(Csv + "A;1;2;3;4;2_50;2_60;2_70;2_80;9\nB;1;2;3;4;2_250;;2_71;2_81;9\n", csv);
 				Assert.Equal(Signature(csv), new StreamReader(new MemoryStream(interne["manifeste.mnf"])).ReadLine());
 			}
 		}
@@ -144,10 +148,11 @@ namespace OutilsConcat.Tests
 		}
 
 		// An export archive as the README describes it, its manifest signed over the csv.
-		private string Export(string prefixe, string nom)
+		private string Export(string prefixe, string nom, bool correspondance = true)
 		{
 			byte[] donnees = Zip(prefixe + ".2018.rdth.csv", Csv, "manifeste.mnf", Signature(Csv) + "\r\n");
-			return Fichier(nom + ".zip", Zip(prefixe + ".2018.rdth.zip", donnees, prefixe + ".2018.rdth.corresp_pmsi.csv", Pmsi));
+			object[] entrees = { prefixe + ".2018.rdth.zip", donnees, prefixe + ".2018.rdth.corresp_pmsi.csv", Pmsi };
+			return Fichier(nom + ".zip", Zip(entrees.Take(correspondance ? 4 : 2).ToArray()));
 		}
 
 		private string Signature(string contenu)
