@@ -220,10 +220,9 @@ namespace OutilsConcat
 						}
 					}
 				}
-				string[] Liste = new string[] { NewExport };
 				// The manifest is written only after all appends, so its signature covers the
 				// final merged file. It must exist before the inner zip is built.
-				CreerFichierManifeste(Newverdth + "manifeste.mnf", Liste);
+				CreerFichierManifeste(Newverdth + "manifeste.mnf", new string[] { NewExport });
 
 				// == compression fichier archive radiotherapie
 				string FileCsvZip = Newverdth.TrimEnd('\\') + ".zip";
